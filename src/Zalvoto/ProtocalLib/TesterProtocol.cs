@@ -1493,10 +1493,7 @@ namespace Zalvoto.ProtocalLib
             for (int i = 0; i < point; i++)
                 val = val / 10;
             
-            // Convert.ToString gives the shortest round-trip form, not a fixed number of decimals.
-            // So 12.30 comes out as "12.3", and trailing zeros implied by point are dropped from
-            // the display text.
-            str = Convert.ToString(val, culture);            
+            str = val.ToString(strPoint, culture);
         }
     }
 }
