@@ -196,6 +196,18 @@ public class TesterProtocolTests
     }
 
     [Fact]
+    public void RcdFrameReportsItsOwnLpeAndScalesUfWithItsOwnPoint()
+    {
+        // Trip time 23.5 ms (one decimal), UF 12 V (none), L-PE 230 V, N-PE 2 V, L-N 229 V, UL 50 V.
+        var data = Decode(new TesterProtocol(), System.Convert.FromHexString(
+            "00001E020000010055AA3600EB00100C0030E600003200000900000200E500000000"));
+
+        Assert.Equal(230, data.LpeValue);
+        Assert.Equal(12, data.UfValue);
+        Assert.Equal("Phase=180°.,23.5ms.,L-PE=230V.,N-PE=2V.,L-N=229V.,UF=12 V.,UL=50 V", data.strresults);
+    }
+
+    [Fact]
     public void ReadingTextsHaveTheDecimalsOfTheAttributeByte()
     {
         var protocol = new TesterProtocol();

@@ -898,14 +898,23 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.ValData2.strUnitD1 = "V";
                             }                                  
 
-                            // The second RCD reading is scaled with point taken from bit 4 of
-                            // data[11], the first reading's attribute. The low nibble of data[14]
-                            // is not used for it.
+                            point = (byte)((data[14] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
                             return6650data.ValData2.ValD1 = doubleVal;
                             return6650data.ValData2.strValD1 = str;
                             return6650data.ValData2.pointPosD1 = point;
     
+                            doubleVal = (double)(data[15] + data[16] * 256);
+                            if (((byte)(data[17] & 0x80)) != 0){
+                                doubleVal = (double)(0-doubleVal);
+                            }
+                            unitBit = (byte)((data[17] >> 4) & 0x07);
+                            return6650data.ValData3.strUnitD1 = "V";
+                            point = (byte)((data[17] & 0x0f));
+                            byteFormat(ref doubleVal, point, ref strPoint, ref str);
+                            return6650data.ValData3.ValD1 = doubleVal;
+                            return6650data.ValData3.strValD1 = str;
+                            return6650data.ValData3.pointPosD1 = point;
                             dVal = (double)(data[24] + data[25] * 256);
                             dVal1 = (double)(data[26] + data[27] * 256);
                             nVal = (double)(data[18] + data[19] * 256);
@@ -917,10 +926,6 @@ namespace Zalvoto.ProtocalLib
                             return6650data.UfValue = return6650data.ValData2.ValD1;
                             if ((data[21] & 0x01) != 0) {
                                 if ((data[21] & 0x08) != 0){
-                                    // LpeValue copies ValData3.ValD1 before ValData3 is decoded
-                                    // from data[15..17] further down. It therefore holds the
-                                    // ValData3 value left by the previous frame, not the one in
-                                    // this frame.
                                     return6650data.LpeValue = return6650data.ValData3.ValD1;
                                     return6650data.NpeValue = dVal;
                                     return6650data.LnValue = dVal1;
@@ -938,18 +943,6 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.NpeValue = 5000001;
                                 return6650data.LnValue = 5000001;
                             }                                
-    
-                            doubleVal = (double)(data[15] + data[16] * 256);
-                            if (((byte)(data[17] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
-                            }
-                            unitBit = (byte)((data[17] >> 4) & 0x07);
-                            return6650data.ValData3.strUnitD1 = "V";
-                            point = (byte)((data[17] & 0x0f));
-                            byteFormat(ref doubleVal, point, ref strPoint, ref str);
-                            return6650data.ValData3.ValD1 = doubleVal;
-                            return6650data.ValData3.strValD1 = str;
-                            return6650data.ValData3.pointPosD1 = point;
     
                             doubleVal = (double)(data[18] + data[19] * 256);
                             if (((byte)(data[20] & 0x80)) != 0){
