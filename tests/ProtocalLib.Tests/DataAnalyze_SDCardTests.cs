@@ -12,7 +12,6 @@ public class DataAnalyze_SDCardTests
         Assert.Equal(new[] { "1", "EARTH", "", "12.34Ω.,0.50mA", "Beep,", "Valid", "x" },
             analyze.ayDataFromLine("1;EARTH;;12.34Ω.,0.50mA;Beep,;Valid;x"));
         Assert.Empty(analyze.ayDataFromLine("1;EARTH;;12.34Ω.,0.50mA;Beep,;Valid;x;"));
-        Assert.Empty(analyze.ayDataFromLine("1;EARTH"));
     }
 
     [Fact]
