@@ -6,8 +6,8 @@ using Zalvoto.ProtocalLib;
 
 public class TesterProtocolTests
 {
-    // A 34-byte frame with type byte 0x1E, the 0x55 0xAA marker and the function code; each
-    // (index, value) pair sets data[index], which is byte index + 3 of the frame.
+    // A 34-byte frame with type byte 0x1E, the 0x55 0xAA marker, the function code and the sum
+    // of bytes 1-31 in bytes 32-33; each (index, value) pair sets data[index], byte index + 3.
     private static byte[] Frame(int function, params (int Index, int Value)[] data)
     {
         byte[] frame = new byte[34];
@@ -17,6 +17,11 @@ public class TesterProtocolTests
         frame[3 + 7] = (byte)function;
         foreach (var (index, value) in data)
             frame[3 + index] = (byte)value;
+        int sum = 0;
+        for (int i = 1; i < 32; i++)
+            sum += frame[i];
+        frame[32] = (byte)sum;
+        frame[33] = (byte)(sum >> 8);
         return frame;
     }
 
@@ -134,13 +139,17 @@ public class TesterProtocolTests
     }
 
     [Fact]
-    public void RefusesFrameWithOtherTypeByte()
+    public void RefusesFrameWithOtherTypeByteOrWrongChecksum()
     {
         var protocol = new TesterProtocol();
         byte[] frame = Frame(TesterProtocol.EARTH, (9, 0xD2), (10, 0x04), (11, 0x02));
         var before = Decode(protocol, frame);
-        frame[2] = 0x1F;
+        frame[3 + 9] = 0xD3;
 
+        Assert.False(protocol.iniFromBytes(frame));
+        Assert.Equal(before, protocol.return6650data);
+        frame[3 + 9] = 0xD2;
+        frame[2] = 0x1F;
         Assert.False(protocol.iniFromBytes(frame));
         Assert.Equal(before, protocol.return6650data);
     }
@@ -200,7 +209,7 @@ public class TesterProtocolTests
     {
         // Trip time 23.5 ms (one decimal), UF 12 V (none), L-PE 230 V, N-PE 2 V, L-N 229 V, UL 50 V.
         var data = Decode(new TesterProtocol(), System.Convert.FromHexString(
-            "00001E020000010055AA3600EB00100C0030E600003200000900000200E500000000"));
+            "00001E020000010055AA3600EB00100C0030E600003200000900000200E500009504"));
 
         Assert.Equal(230, data.LpeValue);
         Assert.Equal(12, data.UfValue);

@@ -184,9 +184,9 @@ namespace Zalvoto.ProtocalLib
 
         /// <summary>
         /// Decodes one device frame into return6650data: raw readings, flags, then display and
-        /// record strings. Returns true when the frame type byte matches, even if the frame marker
-        /// check fails, and false otherwise. State from earlier frames carries over wherever a
-        /// frame does not overwrite it.
+        /// record strings. Returns true when the frame type byte matches and bytes 32-33 hold the
+        /// sum of bytes 1-31, even if the frame marker check fails, and false otherwise. State from
+        /// earlier frames carries over wherever a frame does not overwrite it.
         /// </summary>
         public bool iniFromBytes(Byte[] buffer)//初始化从原始数据
         {
@@ -227,6 +227,9 @@ namespace Zalvoto.ProtocalLib
                     // The two bytes after the summed range form a 16-bit word, low byte first:
                     // buffer[32] is the low byte and buffer[33] the high byte.
                     crc = (UInt16)((buffer[33] << 8) | buffer[32]);
+                    if (sum != crc){
+                        return false;
+                    }
     
                     //取数据
                     data = new byte[30];
