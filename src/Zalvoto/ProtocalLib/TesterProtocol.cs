@@ -246,10 +246,10 @@ namespace Zalvoto.ProtocalLib
                             // data[9]=0x34 and data[10]=0x12 give 4660. The paired attribute byte
                             // (data[11]) carries the sign in bit 7 and the decimal count in its
                             // low nibble, so an attribute of 0x82 turns 4660 into -46.60.
-                            doubleVal = (double)(data[9] + data[10] * 256);
+                            doubleVal = data[9] + data[10] * 256;
 
-                            if (((byte)(data[11] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            if ((data[11] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[11] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);       
@@ -268,9 +268,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.bLockFlag = (byte)((data[21] & 0x40) == 0 ? 0 : 1);
                             return6650data.bHoldFlag = (byte)((data[21] & 0x02) == 0 ? 0 : 1);
     
-                            doubleVal = (double)(data[12] + data[13] * 256);
-                            if (((byte)(data[14] & 0x80)) != 0) {
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[12] + data[13] * 256;
+                            if ((data[14] & 0x80) != 0) {
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[14] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -322,10 +322,10 @@ namespace Zalvoto.ProtocalLib
                             }
                         }else if (data[7] == INSULATION){
                             lastFunc = INSULATION;
-                            doubleVal = (double)(data[9] + data[10] * 256);
+                            doubleVal = data[9] + data[10] * 256;
                             
-                            if (((byte)(data[11] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            if ((data[11] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
     
                             point = (byte)((data[11] & 0x0f));
@@ -351,10 +351,10 @@ namespace Zalvoto.ProtocalLib
                             return6650data.bCalFlag = (byte)((data[21] & 0x20) == 0 ? 0 : 1);
                             return6650data.bHoldFlag = (byte)((data[21] & 0x02) == 0 ? 0 : 1);
     
-                            doubleVal = (double)(data[12] + data[13] * 256);
+                            doubleVal = data[12] + data[13] * 256;
                             
-                            if (((byte)(data[14] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            if ((data[14] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
     
                             point = (byte)((data[14] & 0x0f));
@@ -398,10 +398,10 @@ namespace Zalvoto.ProtocalLib
                             }
                         }else if (data[7] == LOW_OHM){
                             lastFunc = LOW_OHM;
-                            doubleVal = (double)(data[9] + data[10] * 256);
+                            doubleVal = data[9] + data[10] * 256;
 
-                            if (((byte)(data[11] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            if ((data[11] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
 
                             point = (byte)((data[11] & 0x0f));
@@ -420,10 +420,10 @@ namespace Zalvoto.ProtocalLib
                             return6650data.bLockFlag = (byte)((data[0x15] & 0x40) == 0 ? 0 : 1);
                             return6650data.bHoldFlag = (byte)((data[0x15] & 0x02) == 0 ? 0 : 1);
 
-                            doubleVal = (double)(data[12] + data[13] * 256);
+                            doubleVal = data[12] + data[13] * 256;
 
-                            if (((byte)(data[14] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            if ((data[14] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[14] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -481,10 +481,10 @@ namespace Zalvoto.ProtocalLib
                             if ((data[23] & 0x02) != 0)
                                 return6650data.bTestRet = 2;
     
-                            doubleVal = (double)(data[9] + data[10] * 256);
-                            if (((byte)(data[11] & 0x80)) != 0)
+                            doubleVal = data[9] + data[10] * 256;
+                            if ((data[11] & 0x80) != 0)
                             {
-                                doubleVal = (double)(0-doubleVal);
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[11] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -523,9 +523,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.bHoldFlag = (byte)((data[0x15] & 0x02) == 0 ? 0 : 1);
     
                             //频率
-                            doubleVal = (double)(data[12] + data[13] * 256);
-                            if (((byte)(data[14] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[12] + data[13] * 256;
+                            if ((data[14] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[14] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -550,9 +550,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData2.pointPosD1 = point;
     
                             //功能参数
-                            doubleVal = (double)(data[15] + data[16] * 256);
-                            if (((byte)(data[17] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[15] + data[16] * 256;
+                            if ((data[17] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[17] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -562,8 +562,8 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData3.ValD1 = doubleVal;
                             return6650data.ValData3.strValD1 = str;
                             return6650data.ValData3.pointPosD1 = point;
-                            dVal = (double)(data[24] + data[25] * 256);
-                            dVal1 = (double)(data[26] + data[27] * 256);
+                            dVal = data[24] + data[25] * 256;
+                            dVal1 = data[26] + data[27] * 256;
                             // Bits 0 and 3 of data[21] say which conductor pair ValData3 holds.
                             // With bit 0 and bit 3 set, ValData3 is L-PE and the two extra words
                             // are N-PE and L-N. With bit 3 only, ValData3 is N-PE and the first
@@ -590,9 +590,9 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.LnValue = 5000001;
                             }
 
-                            doubleVal = (double)(data[18] + data[19] * 256);
-                            if (((byte)(data[20] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[18] + data[19] * 256;
+                            if ((data[20] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             point = (byte)((data[20] & 0x0f));
                             byteFormat(ref doubleVal, point, ref strPoint, ref str);
@@ -650,11 +650,11 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.bTestRet = 2;
     
                             //LOOP
-                            doubleVal = (double)(data[9] + data[10] * 256);
+                            doubleVal = data[9] + data[10] * 256;
                             // In LOOP, bit 7 of the attribute byte is the display's greater-than
                             // flag rather than a sign, so the loop and current readings are never
                             // negated.
-                            return6650data.ValData1.bLess = (byte)(((byte)(data[11] >> 7) & 0x01) != 0 ? 1 : 0);
+                            return6650data.ValData1.bLess = (byte)(((data[11] >> 7) & 0x01) != 0 ? 1 : 0);
                             unitBit = (byte)((data[11] >> 4) & 0x07);
 
                             if (unitBit == 0){
@@ -679,9 +679,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.iSubFuncF2 = data[0x01];
                             return6650data.bCalFlag = (byte)(data[0x03] == 1 ? 1 : 0);
                             return6650data.bTestFlag = (byte)(data[0x04] == 1 ? 1 : 0);
-                            doubleVal = (double)(data[12] + data[13] * 256);
+                            doubleVal = data[12] + data[13] * 256;
 
-                            return6650data.ValData2.bLess = (byte)(((byte)(data[14] >> 7) & 0x01) != 0 ? 1 : 0);
+                            return6650data.ValData2.bLess = (byte)(((data[14] >> 7) & 0x01) != 0 ? 1 : 0);
                             unitBit = (byte)((data[14] >> 4) & 0x07);
                             if (unitBit == 0){
                                 return6650data.ValData2.strUnitD1 = "A";
@@ -705,9 +705,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData2.strValD1 = str;
                             return6650data.ValData2.pointPosD1 = point;
 
-                            doubleVal = (double)(data[15] + data[16] * 256);
-                            if (((byte)(data[17] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[15] + data[16] * 256;
+                            if ((data[17] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             unitBit = (byte)((data[17] >> 4) & 0x07);
 
@@ -718,9 +718,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData3.ValD1 = doubleVal;
                             return6650data.ValData3.strValD1 = str;
                             return6650data.ValData3.pointPosD1 = point;
-                            dVal = (double)(data[24] + data[25] * 256);
-                            dVal1 = (double)(data[26] + data[27] * 256);
-                            nVal = (double)(data[18] + data[19] * 256);
+                            dVal = data[24] + data[25] * 256;
+                            dVal1 = data[26] + data[27] * 256;
+                            nVal = data[18] + data[19] * 256;
                             return6650data.UlValue = nVal;
                             if ((data[21] & 0x01) != 0){
                                 if ((data[21] & 0x08) != 0){
@@ -742,9 +742,9 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.LnValue = 5000001;
                             }
 
-                            doubleVal = (double)(data[18] + data[19] * 256);
-                            if (((byte)(data[20] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[18] + data[19] * 256;
+                            if ((data[20] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             unitBit = (byte)((data[20] >> 4) & 0x07);
                             return6650data.ValData4.strUnitD1 = "HZ";
@@ -817,8 +817,8 @@ namespace Zalvoto.ProtocalLib
                             if ((data[23] & 0x2) != 0)
                                 return6650data.bTestRet = 2;
     
-                            doubleVal = (double)(data[9] + data[10] * 256);
-                            return6650data.ValData1.bLess = (byte)(((byte)(data[11] >> 7) & 0x01) != 0 ? 1 : 0);
+                            doubleVal = data[9] + data[10] * 256;
+                            return6650data.ValData1.bLess = (byte)(((data[11] >> 7) & 0x01) != 0 ? 1 : 0);
                             // For RCD the unit code is only bits 5-6 of data[11], and bit 4 is the
                             // decimal count (0 or 1). Bit 7 is the less/greater flag, so the value
                             // is never negated. The low nibble carries the auto-sequence step read
@@ -886,8 +886,8 @@ namespace Zalvoto.ProtocalLib
                             return6650data.iSubFuncF3 = data[0x02];
                             return6650data.iSubFuncF4 = data[0x03];
                             return6650data.bTestFlag = (byte)(data[4] == 1 ? 1 : 0);
-                            doubleVal = (double)(data[12] + data[13] * 256);
-                            return6650data.ValData2.bLess = (byte)(((byte)(data[14] >> 7) & 0x01) != 0 ? 1 : 0);
+                            doubleVal = data[12] + data[13] * 256;
+                            return6650data.ValData2.bLess = (byte)(((data[14] >> 7) & 0x01) != 0 ? 1 : 0);
                             unitBit = (byte)((data[14] >> 4) & 0x07);
 
                             if(unitBit == 0){ 
@@ -907,9 +907,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData2.strValD1 = str;
                             return6650data.ValData2.pointPosD1 = point;
     
-                            doubleVal = (double)(data[15] + data[16] * 256);
-                            if (((byte)(data[17] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[15] + data[16] * 256;
+                            if ((data[17] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             unitBit = (byte)((data[17] >> 4) & 0x07);
                             return6650data.ValData3.strUnitD1 = "V";
@@ -918,9 +918,9 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData3.ValD1 = doubleVal;
                             return6650data.ValData3.strValD1 = str;
                             return6650data.ValData3.pointPosD1 = point;
-                            dVal = (double)(data[24] + data[25] * 256);
-                            dVal1 = (double)(data[26] + data[27] * 256);
-                            nVal = (double)(data[18] + data[19] * 256);
+                            dVal = data[24] + data[25] * 256;
+                            dVal1 = data[26] + data[27] * 256;
+                            nVal = data[18] + data[19] * 256;
                             return6650data.UlValue = nVal;
                             // UfValue is copied before the sentinel pass below runs. When ValData2
                             // is flagged as no data, UfValue keeps the scaled raw number rather
@@ -947,9 +947,9 @@ namespace Zalvoto.ProtocalLib
                                 return6650data.LnValue = 5000001;
                             }                                
     
-                            doubleVal = (double)(data[18] + data[19] * 256);
-                            if (((byte)(data[20] & 0x80)) != 0){
-                                doubleVal = (double)(0-doubleVal);
+                            doubleVal = data[18] + data[19] * 256;
+                            if ((data[20] & 0x80) != 0){
+                                doubleVal = 0-doubleVal;
                             }
                             unitBit = (byte)((data[20] >> 4) & 0x07);
                             return6650data.ValData4.strUnitD1 = "V";
@@ -1208,13 +1208,13 @@ namespace Zalvoto.ProtocalLib
                         // Device codes index fixed lookup arrays directly. A code beyond an
                         // array's length (for example iSubFunc 4 here) throws
                         // IndexOutOfRangeException, and the method does not return normally.
-                        return6650data.strF1Value = strVal1[(int)return6650data.iSubFunc];
+                        return6650data.strF1Value = strVal1[return6650data.iSubFunc];
                         return6650data.strF2Name = "Beeper";
-                        return6650data.strF2Value = strVal2[(int)return6650data.bBeepFlag];
+                        return6650data.strF2Value = strVal2[return6650data.bBeepFlag];
                         return6650data.strF3Name = "Lock";
-                        return6650data.strF3Value = strVal2[(int)return6650data.bLockFlag];
+                        return6650data.strF3Value = strVal2[return6650data.bLockFlag];
                         return6650data.strF4Name = "Reference";
-                        return6650data.strF4Value = strVal3[(int)return6650data.iSubFuncF4];
+                        return6650data.strF4Value = strVal3[return6650data.iSubFuncF4];
                         return6650data.bottompicIndex = 0;
                         return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + "," + return6650data.strF2Name + "=" + return6650data.strF2Value + "," + return6650data.strF3Name + "=" + return6650data.strF3Value + "," + return6650data.strF4Name + "=" + return6650data.strF4Value;
                         return6650data.strresults = return6650data.strValue1 + return6650data.strUnit1 + ".," + return6650data.strValue2 + return6650data.strUnit2;
@@ -1223,13 +1223,13 @@ namespace Zalvoto.ProtocalLib
                         strVal2 = new string[2] { "OFF", "ON",};
                         strVal3 = new string[2] { "", "PIC_CLRZERO",};
                         return6650data.strF1Name = "Continuity";
-                        return6650data.strF1Value = strVal1[(int)return6650data.iSubFunc];
+                        return6650data.strF1Value = strVal1[return6650data.iSubFunc];
                         return6650data.strF2Name = "Beeper";
-                        return6650data.strF2Value = strVal2[(int)return6650data.bBeepFlag];
+                        return6650data.strF2Value = strVal2[return6650data.bBeepFlag];
                         return6650data.strF3Name = "";
                         return6650data.strF3Value = "";
                         return6650data.strF4Name = "ZERO";
-                        return6650data.strF4Value = strVal3[(int)return6650data.bCalFlag];
+                        return6650data.strF4Value = strVal3[return6650data.bCalFlag];
                         return6650data.bottompicIndex = 0;
                         return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + "," + return6650data.strF2Name + "=" + return6650data.strF2Value + "," + return6650data.strF4Name + "=" + return6650data.strF4Value;
                         return6650data.strresults = return6650data.strValue1 + return6650data.strUnit1 + ".," + return6650data.strValue2 + return6650data.strUnit2;
@@ -1238,7 +1238,7 @@ namespace Zalvoto.ProtocalLib
                         // instead of "Voltage" further down.
                         strVal1 = new string[4] { "L-PE", "N-PE", "L-N", "Phase",};
                         return6650data.strF1Name = "V/Phase";
-                        return6650data.strF1Value = strVal1[(int)return6650data.iSubFunc];
+                        return6650data.strF1Value = strVal1[return6650data.iSubFunc];
                         return6650data.strF2Name = "";
                         return6650data.strF2Value = "";
                         return6650data.strF3Name = "";
@@ -1260,13 +1260,13 @@ namespace Zalvoto.ProtocalLib
                         strVal2 = new string[2] { "NO Trip","Hi Amp",};
                         strVal3 = new string[2] { "", "PIC_CLRZERO",};
                         return6650data.strF1Name = "Loop/PFC";
-                        return6650data.strF1Value = strVal1[(int)return6650data.iSubFunc];
+                        return6650data.strF1Value = strVal1[return6650data.iSubFunc];
                         return6650data.strF2Name = "Current";
-                        return6650data.strF2Value = strVal2[(int)return6650data.iSubFuncF2];
+                        return6650data.strF2Value = strVal2[return6650data.iSubFuncF2];
                         return6650data.strF3Name = "";
                         return6650data.strF3Value = "";
                         return6650data.strF4Name = "ZERO";
-                        return6650data.strF4Value = strVal3[(int)return6650data.bCalFlag];
+                        return6650data.strF4Value = strVal3[return6650data.bCalFlag];
                         // "F0" rounds UL to a whole number of volts.
                         return6650data.strUL = "UL:" + return6650data.UlValue.ToString("F0") + " V";
                         s2 = "UL=" + return6650data.UlValue.ToString("F0") + " V";
@@ -1287,10 +1287,10 @@ namespace Zalvoto.ProtocalLib
                             // iSubFunc 0 reports PFC with the current setting, and any other value
                             // reports PSC without it. The ZERO entry indexes NG/OK by bCalFlag,
                             // which only ever holds 0 or 1.
-                            return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + ",PFC," + return6650data.strF2Name + "=" + return6650data.strF2Value + "," + return6650data.strF4Name + "=" + strindex3[(int)return6650data.bCalFlag];
+                            return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + ",PFC," + return6650data.strF2Name + "=" + return6650data.strF2Value + "," + return6650data.strF4Name + "=" + strindex3[return6650data.bCalFlag];
     
                         }else{
-                            return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + ",PSC," + return6650data.strF4Name + "=" + strindex3[(int)return6650data.bCalFlag];
+                            return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + ",PSC," + return6650data.strF4Name + "=" + strindex3[return6650data.bCalFlag];
                         }    
     
                         return6650data.strresults = return6650data.strValue1 + return6650data.strUnit1 + ".," + return6650data.strValue2 + return6650data.strUnit2 + ".,L-PE=" + return6650data.strLpe + "V.,N-PE=" + return6650data.strNpe + "V.,L-N=" + return6650data.strLn + "V.," + s2;
@@ -1306,7 +1306,7 @@ namespace Zalvoto.ProtocalLib
                         strVal6 = new string[4] { "AC G", "AC S", "DC G", "DC S"};
                         strindex1 = new string[2] { "0°", "180°",};
                         return6650data.strF1Name = "RCD";
-                        return6650data.strF1Value = strVal1[(int)return6650data.iSubFunc];
+                        return6650data.strF1Value = strVal1[return6650data.iSubFunc];
                         return6650data.strF2Name = "Trip current";
                         // iSubFunc values other than 0-5 leave strF2Value as it was from an
                         // earlier frame. Case 4 uses the same list as cases 0-2.
@@ -1314,26 +1314,26 @@ namespace Zalvoto.ProtocalLib
                             case 0:
                             case 1:
                             case 2:
-                                return6650data.strF2Value = strVal2[(int)return6650data.iSubFuncF2];
+                                return6650data.strF2Value = strVal2[return6650data.iSubFuncF2];
                                 break;
                             case 3:
                             case 5:
-                                return6650data.strF2Value = strVal4[(int)return6650data.iSubFuncF2];
+                                return6650data.strF2Value = strVal4[return6650data.iSubFuncF2];
                                 break;
                             case 4:
-                                return6650data.strF2Value = strVal2[(int)return6650data.iSubFuncF2];
+                                return6650data.strF2Value = strVal2[return6650data.iSubFuncF2];
      
                                 break;
                         }
                         return6650data.strF3Name = "Type Of RCD";
-                        return6650data.strF3Value = strVal6[(int)return6650data.iSubFuncF3];
+                        return6650data.strF3Value = strVal6[return6650data.iSubFuncF3];
                         return6650data.strF4Name = "";
                         return6650data.strF4Value = "";
                         // The phase entry appears only outside auto mode, because the auto table
                         // already shows both phases for each step.
                         if (return6650data.iSubFunc != 0){
                             return6650data.strF4Name = "0°/180°";
-                            return6650data.strF4Value = strindex1[(int)return6650data.iSubFuncF4];
+                            return6650data.strF4Value = strindex1[return6650data.iSubFuncF4];
                         }
                         return6650data.strUL = "UL:" + return6650data.UlValue.ToString("F0") + " V";
                         return6650data.strUF = "UF:" + return6650data.UfValue.ToString("F0") + " V";
@@ -1455,7 +1455,7 @@ namespace Zalvoto.ProtocalLib
     
                     strindex4 = new string[3] { "Test Result=Valid", "Test Result=Invalid", "Testing",};
                     // bTestRet only ever takes 0, 1 or 2, matching the three entries.
-                    return6650data.strtestresult = strindex4[(int)return6650data.bTestRet];
+                    return6650data.strtestresult = strindex4[return6650data.bTestRet];
                     return true;
                 }
                 return false;
