@@ -200,7 +200,7 @@ namespace Zalvoto.ProtocalLib
             string str = "";
             byte unitBit;
             //参数中测量所需下来菜单索引变量
-            double dVal, dVal1, nVal;
+            double dVal, dVal1;
             byte bVal;
             string[] strVal1, strVal2, strVal3, strVal4, strVal5, strVal6;
             string strVal;
@@ -720,8 +720,7 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData3.pointPosD1 = point;
                             dVal = data[24] + data[25] * 256;
                             dVal1 = data[26] + data[27] * 256;
-                            nVal = data[18] + data[19] * 256;
-                            return6650data.UlValue = nVal;
+                            return6650data.UlValue = data[18] + data[19] * 256;
                             if ((data[21] & 0x01) != 0){
                                 if ((data[21] & 0x08) != 0){
                                     return6650data.LpeValue = return6650data.ValData3.ValD1;
@@ -920,8 +919,7 @@ namespace Zalvoto.ProtocalLib
                             return6650data.ValData3.pointPosD1 = point;
                             dVal = data[24] + data[25] * 256;
                             dVal1 = data[26] + data[27] * 256;
-                            nVal = data[18] + data[19] * 256;
-                            return6650data.UlValue = nVal;
+                            return6650data.UlValue = data[18] + data[19] * 256;
                             // UfValue is copied before the sentinel pass below runs. When ValData2
                             // is flagged as no data, UfValue keeps the scaled raw number rather
                             // than 5000001, which is why strUF is replaced by dashes separately

@@ -66,9 +66,7 @@ namespace EVDARIA.Zalvoto.Protocal.RalleVex.dt6650
         {
             if (oldstring == null)
                 return "";
-            string ayStr = oldstring;
-            ayStr = oldstring.Replace(VALUE_COMMA, VALUE_ENTER_RETURN);
-            return ayStr;
+            return oldstring.Replace(VALUE_COMMA, VALUE_ENTER_RETURN);
         }
         /// <summary>
         /// 字符型回车换行到分号分割字符
@@ -79,11 +77,9 @@ namespace EVDARIA.Zalvoto.Protocal.RalleVex.dt6650
         {
             if (oldstring == null)
                 return "";
-            string ayStr = oldstring;
             // Only "\r\n" pairs become ';', so a lone '\n' stays. "1,2" goes to "1\r\n2" and then
             // to "1;2", so the original commas are not restored.
-            ayStr = oldstring.Replace(VALUE_ENTER_RETURN, LINE_ARRAY_SPLIT.ToString());
-            return ayStr;
+            return oldstring.Replace(VALUE_ENTER_RETURN, LINE_ARRAY_SPLIT.ToString());
         }
     }
 }
