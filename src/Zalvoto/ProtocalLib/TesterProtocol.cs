@@ -206,7 +206,7 @@ namespace Zalvoto.ProtocalLib
             string strVal;
             //参数中字符或索引以及从属换算变量
             string[] strindex1, strindex3, strindex4;
-            string s2;
+            string strULRecord;
             string str1, str2, str3, str4, str5, str6;
             string[] names;
 
@@ -1267,12 +1267,12 @@ namespace Zalvoto.ProtocalLib
                         return6650data.strF4Value = strVal3[return6650data.bCalFlag];
                         // "F0" rounds UL to a whole number of volts.
                         return6650data.strUL = "UL:" + return6650data.UlValue.ToString("F0") + " V";
-                        s2 = "UL=" + return6650data.UlValue.ToString("F0") + " V";
+                        strULRecord = "UL=" + return6650data.UlValue.ToString("F0") + " V";
                         // When the third reading has no data, UL is shown as dashes even though
                         // UlValue still holds the raw count from data[18..19].
                         if (return6650data.ValData3.NoData != 0){
                             return6650data.strUL = "UL:---- V";
-                            s2 = "UL=---- V";
+                            strULRecord = "UL=---- V";
                         }                            
                         getStringValue();
                         if (return6650data.NpeValue == 5000001){
@@ -1291,7 +1291,7 @@ namespace Zalvoto.ProtocalLib
                             return6650data.strparameters = return6650data.strF1Name + "=" + return6650data.strF1Value + ",PSC," + return6650data.strF4Name + "=" + strindex3[return6650data.bCalFlag];
                         }    
     
-                        return6650data.strresults = return6650data.strValue1 + return6650data.strUnit1 + ".," + return6650data.strValue2 + return6650data.strUnit2 + ".,L-PE=" + return6650data.strLpe + "V.,N-PE=" + return6650data.strNpe + "V.,L-N=" + return6650data.strLn + "V.," + s2;
+                        return6650data.strresults = return6650data.strValue1 + return6650data.strUnit1 + ".," + return6650data.strValue2 + return6650data.strUnit2 + ".,L-PE=" + return6650data.strLpe + "V.,N-PE=" + return6650data.strNpe + "V.,L-N=" + return6650data.strLn + "V.," + strULRecord;
                     }else if (return6650data.iFunction == RCD){
                         // Indexed by iSubFunc. Index 0 is the auto sequence, which selects the
                         // six-line table output.
